@@ -25,8 +25,12 @@ namespace SOZoomLib
         /// <summary>Joins, then selects a microphone other than micPort.</summary>
         public bool JoinMeetingAndDontSelectMicPort(string sdkKey, string sdkSecret, string url, string micPort)
         {
+            if (!this.Join(sdkKey, sdkSecret, url, Environment.MachineName))
+            {
+                return false;
+            }
             var audio = this.zoom.GetSettingServiceWrap().GetAudioSettings();
-            var mic = this.Join(sdkKey, sdkSecret, url, Environment.MachineName) ? audio.GetMicList().FirstOrDefault(name => name != micPort) : null;
+            var mic = audio.GetMicList().FirstOrDefault(name => name != micPort);
             return mic != null && audio.SelectMic(mic) == SDKError.SDKERR_SUCCESS;
         }
 
