@@ -9,7 +9,7 @@ Console.WriteLine(args[0] switch
     "check" => new ZoomJWTGeneratorSDK(args[1], args[2]).IsValidToken(args[3]),
     "join" => sdk.JoinMeeting(args[1], args[2], args[3]),
     "join-mic" => sdk.JoinMeetingAndDontSelectMicPort(args[1], args[2], args[3], args[4]),
-    _ => (object)sdk.JoinMeetingWithCallout(args[1], args[2], args[3], args[4], args[5], args[6]),
+    _ => sdk.JoinMeetingWithCallout(args[1], args[2], args[3], args[4], args[5], args[6]),
 });
 if (args[0] != "token" && args[0] != "check")
 {
