@@ -111,7 +111,7 @@ namespace SOZoomLib
 
 
         /// <summary>
-        /// Gets the playload base64 string for the token
+        /// Gets the payload base64 string for the token
         /// </summary>
         /// <returns>Base64 String of Payload</returns>
         private string GetPayload()
@@ -119,7 +119,7 @@ namespace SOZoomLib
             // Expiry is two hours ahead. For example, an iat of 1000 gives exp and tokenExp of
             // 8200.
             var exptime = GetUnixTimeStamp(2);
-            var playload = new JWTPayload()
+            var payload = new JWTPayload()
             {
                 appKey = this.sdkKey,
                 sdkKey = this.sdkKey,
@@ -130,7 +130,7 @@ namespace SOZoomLib
                 mn = "",
             };
 
-            var ser = JsonConvert.SerializeObject(playload);
+            var ser = JsonConvert.SerializeObject(payload);
 
             var base64String = StringToBase64String(ser);
 
@@ -145,19 +145,19 @@ namespace SOZoomLib
         /// <returns></returns>
         private long GetUnixTimeStamp(int hours = 2)
         {
-            long unixMiliseconds, unixTimestamp;
+            long epochTicks, unixTimestamp;
 
             // The epoch has unspecified Kind, and only its ticks are used, so the subtraction from
             // UtcNow treats it as UTC.
-            DateTime epoc = new DateTime(1970, 1, 1);
-            unixMiliseconds = epoc.Ticks;
+            DateTime epoch = new DateTime(1970, 1, 1);
+            epochTicks = epoch.Ticks;
 
 
             var dtNow = DateTime.UtcNow;
             dtNow = dtNow.AddHours(hours);
             // Ticks are converted to whole seconds by integer division, which truncates any
             // fraction.
-            unixTimestamp = (dtNow.Ticks - unixMiliseconds) / TimeSpan.TicksPerSecond;
+            unixTimestamp = (dtNow.Ticks - epochTicks) / TimeSpan.TicksPerSecond;
 
             return unixTimestamp;
         }
