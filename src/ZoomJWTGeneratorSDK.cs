@@ -103,9 +103,7 @@ namespace SOZoomLib
 
             var hrSer = JsonConvert.SerializeObject(jwtHeader);
 
-            var base64String = StringToBase64String(hrSer);
-
-            return base64String;
+            return StringToBase64String(hrSer);
         }
 
 
@@ -132,9 +130,7 @@ namespace SOZoomLib
 
             var ser = JsonConvert.SerializeObject(payload);
 
-            var base64String = StringToBase64String(ser);
-
-            return base64String;
+            return StringToBase64String(ser);
         }
 
 
@@ -145,7 +141,7 @@ namespace SOZoomLib
         /// <returns></returns>
         private long GetUnixTimeStamp(int hours = 2)
         {
-            long epochTicks, unixTimestamp;
+            long epochTicks;
 
             // The epoch has unspecified Kind, and only its ticks are used, so the subtraction from
             // UtcNow treats it as UTC.
@@ -157,9 +153,7 @@ namespace SOZoomLib
             dtNow = dtNow.AddHours(hours);
             // Ticks are converted to whole seconds by integer division, which truncates any
             // fraction.
-            unixTimestamp = (dtNow.Ticks - epochTicks) / TimeSpan.TicksPerSecond;
-
-            return unixTimestamp;
+            return (dtNow.Ticks - epochTicks) / TimeSpan.TicksPerSecond;
         }
         private string StringToBase64String(string plainText)
         {
