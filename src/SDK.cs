@@ -49,7 +49,7 @@ namespace SOZoomLib
 
         private bool Join(string sdkKey, string sdkSecret, string url, string userName)
         {
-            if (!Uri.TryCreate(url, UriKind.Absolute, out var uri) || !uri.Scheme.StartsWith("http") || !ulong.TryParse(uri.Segments.Last().Trim('/'), out var number))
+            if (!Uri.TryCreate(url, UriKind.Absolute, out var uri) || !ulong.TryParse(uri.Segments.Last().Trim('/'), out var number))
             {
                 return false;
             }
